@@ -91,7 +91,7 @@ namespace plugins
 			{
 			
 			// The URL decides which proxy class is used. Only URLs containing this fragment use
-			// proxy_supernova; every other URL goes through proxy_supernova_tangua.
+			// proxy_supernova; every other URL goes through proxy_supernova2.
 			if (url.Contains("ouropreto.mg")){
 
 
@@ -109,7 +109,7 @@ namespace plugins
 			} else {
 
 
-				proxy_supernova_tangua.IuWebServiceIssDigitalservice envioWS = new proxy_supernova_tangua.IuWebServiceIssDigitalservice();
+				proxy_supernova2.IuWebServiceIssDigitalservice envioWS = new proxy_supernova2.IuWebServiceIssDigitalservice();
 				envioWS.Url = url;
 				if (url.StartsWith("https"))
 					envioWS.ClientCertificates.Add(certificado);

@@ -24,9 +24,8 @@ namespace plugins
 
 
 		/// <summary>
-		/// This field is set by ConverteEnviarLoteRpsResposta and is never cleared, so once one
-		/// reply carries a Protocolo, error lists in later replies on the same instance are
-		/// skipped.
+		/// This field is set by ConverteEnviarLoteRpsResposta from the reply it converts, so an
+		/// error list in a reply that carries a Protocolo is skipped.
 		/// </summary>
 		string protocolo;
 
@@ -389,6 +388,7 @@ namespace plugins
 
 				dest_DS.IssRetido = orig_DS.IssRetido;
 				dest_DS.ResponsavelRetencao = orig_DS.ResponsavelRetencao;
+				dest_DS.ResponsavelRetencaoSpecified = orig_DS.ResponsavelRetencaoSpecified;
                 
                 dest_DS.ItemListaServico = orig_DS.ItemListaServico;
 				dest_DS.CodigoCnaeSpecified = orig_DS.CodigoCnaeSpecified;
@@ -491,6 +491,7 @@ namespace plugins
 		private nfsetipos.EnviarLoteRpsResposta ConverteEnviarLoteRpsResposta(nfse_supernova.EnviarLoteRpsResposta orig)
 		{
 			nfsetipos.EnviarLoteRpsResposta dest = new nfsetipos.EnviarLoteRpsResposta();
+			protocolo = null;
 
 			dest.Items = new object[orig.Items.Length];
 			dest.ItemsElementName = new nfsetipos.ItemsChoiceType3[orig.Items.Length];
@@ -625,21 +626,23 @@ namespace plugins
 			{
 				dest.Item = new nfsetipos.ConsultarLoteRpsRespostaListaNfse();
 				
-				nfsetipos.tcCompNfse[] lista = new nfsetipos.tcCompNfse[1];
-				lista[0] = new nfsetipos.tcCompNfse();
-
 				nfse_supernova.ConsultarLoteRpsRespostaListaNfse orig_lista = (nfse_supernova.ConsultarLoteRpsRespostaListaNfse)orig.Item;
 
-				lista[0].Nfse = new nfsetipos.tcNfse();
-				lista[0].Nfse.versao = "2.00";
-				lista[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
+				nfsetipos.tcCompNfse[] lista = new nfsetipos.tcCompNfse[orig_lista.CompNfse.Length];
+				for (int i = 0; i < lista.Length; ++i)
+				{
+					lista[i] = new nfsetipos.tcCompNfse();
 
-				// Only the first CompNfse is converted, so any further invoices in the list are
-				// dropped.
-				nfse_supernova.tcInfNfse nfseOrig = orig_lista.CompNfse[0].Nfse.InfNfse;
-				nfsetipos.tcInfNfse nfseDest = lista[0].Nfse.InfNfse;
+					lista[i].Nfse = new nfsetipos.tcNfse();
+					lista[i].Nfse.versao = "2.00";
+					lista[i].Nfse.InfNfse = new nfsetipos.tcInfNfse();
 
-				ConverteNfse(nfseOrig, nfseDest);
+					// Every CompNfse of the batch is converted.
+					nfse_supernova.tcInfNfse nfseOrig = orig_lista.CompNfse[i].Nfse.InfNfse;
+					nfsetipos.tcInfNfse nfseDest = lista[i].Nfse.InfNfse;
+
+					ConverteNfse(nfseOrig, nfseDest);
+				}
 
 				((nfsetipos.ConsultarLoteRpsRespostaListaNfse)dest.Item).CompNfse = lista;
 			}
@@ -997,8 +1000,8 @@ namespace plugins
 				}
 
 				dest_Dados.IssRetido = orig_Dados.IssRetido;
-				dest_Dados.ResponsavelRetencaoSpecified = dest_Dados.ResponsavelRetencaoSpecified;
-				dest_Dados.ResponsavelRetencao = dest_Dados.ResponsavelRetencao;
+				dest_Dados.ResponsavelRetencaoSpecified = orig_Dados.ResponsavelRetencaoSpecified;
+				dest_Dados.ResponsavelRetencao = orig_Dados.ResponsavelRetencao;
                 dest_Dados.ItemListaServico = orig_Dados.ItemListaServico;
 				//CnaeSpecified
 				dest_Dados.CodigoCnaeSpecified = orig_Dados.CodigoCnaeSpecified;
@@ -1116,8 +1119,9 @@ namespace plugins
 			resp = resp.Replace("<Telefone></Telefone>", "");
 			resp = resp.Replace("<Email></Email>", "");
 			resp = resp.Replace("<Contato></Contato>", "");
-			// ListaNfse tags are removed for every query except the batch query.
-			if (!consulta.Equals("ConsultarLoteRpsResposta"))
+			// ListaNfse tags are removed for every query except the batch and range queries, whose
+			// replies hold their invoices inside ListaNfse.
+			if (!consulta.Equals("ConsultarLoteRpsResposta") && !consulta.Equals("ConsultarNfseResposta"))
 			{
 				resp = resp.Replace("<ListaNfse>", "");
 				resp = resp.Replace("</ListaNfse>", "");
