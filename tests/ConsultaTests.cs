@@ -41,6 +41,17 @@ namespace plugin_supernova.Tests
 			XElement segunda = XElement.Parse(resposta).Descendants(NS + "InfNfse").Single();
 			Assert.Equal("000002", (string)segunda.Element(NS + "Numero"));
 			Assert.Equal("Padaria Central Ltda", (string)segunda.Descendants(NS + "RazaoSocial").Single());
+
+			BeltaroEnviarLoteRpsEnvio lote = Amostra<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps");
+			lote.EnviarLoteRpsEnvio.LoteRps.QuantidadeRps = 1;
+			lote.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Rps.IdentificacaoRps.Numero = "3";
+			lote.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.IdentificacaoTomador = null;
+			Enviar(lote, null);
+			envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero = "3";
+			plugin.BeltaroConsultarNfseRps(envio, url, null, ref resposta);
+			XElement tomador = XElement.Parse(resposta).Descendants(NS + "Tomador").Single();
+			Assert.Equal("Maria da Silva", (string)tomador.Element(NS + "RazaoSocial"));
+			Assert.Null(tomador.Element(NS + "IdentificacaoTomador"));
 		}
 
 		[Fact]

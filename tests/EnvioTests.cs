@@ -90,6 +90,11 @@ namespace plugin_supernova.Tests
 			XElement xml = XElement.Parse(resposta);
 			Assert.Equal("E99", (string)xml.Descendants(NS + "Codigo").Single());
 			Assert.Equal("Erro acesso a prefeitura", Mensagens(xml));
+
+			plugin.BeltaroConsultarNfseRps(Amostra<BeltaroConsultarNfseRpsEnvio>("ConsultarNfseRps"), "http://127.0.0.1:1/soap", null, ref resposta);
+			Assert.Equal("Erro acesso a prefeitura", Mensagens(XElement.Parse(resposta)));
+			plugin.BeltaroConsultarNfse(Amostra<BeltaroConsultarNfseEnvio>("ConsultarNfse"), "http://127.0.0.1:1/soap", null, ref resposta);
+			Assert.Equal("Erro acesso a prefeitura", Mensagens(XElement.Parse(resposta)));
 		}
 
 		[Fact]

@@ -120,8 +120,9 @@ namespace plugins
 
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log.WriteLine("ERRO acesso a prefeitura\r\n" + ex);
 				retorno = XMLErro("EnviarLoteRps");
 			}
 
@@ -278,8 +279,9 @@ namespace plugins
 			{
 				retorno = envioWS.ConsultarLoteRps(xmlString);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log.WriteLine("ERRO acesso a prefeitura\r\n" + ex);
 				retorno = XMLErro("ConsultarLoteRps");
 			}
 

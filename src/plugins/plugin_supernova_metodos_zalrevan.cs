@@ -70,8 +70,9 @@ namespace plugins
 			{
 				retorno = envioWS.ConsultarNfsePorRps(xmlString);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log.WriteLine("ERRO acesso a prefeitura\r\n" + ex);
 				retorno = XMLErro("ConsultarNfseRps");
 			}
 
@@ -171,9 +172,10 @@ namespace plugins
 			 retorno = envioWS.ConsultarNfseFaixa(xmlString);
 
 			}
-			catch
+			catch (Exception ex)
 			{
-				retorno = XMLErro("ConsultarNfse");
+				Log.WriteLine("ERRO acesso a prefeitura\r\n" + ex);
+				retorno = XMLErro("ConsultarNfseFaixa");
 			}
 
             Log.WriteLine("RESPOSTA\r\n" + retorno);
@@ -262,8 +264,9 @@ namespace plugins
 			{
 				retorno = envioWS.CancelarNfse(xmlString);
 			}
-			catch
+			catch (Exception ex)
 			{
+				Log.WriteLine("ERRO acesso a prefeitura\r\n" + ex);
 				retorno = XMLErro("CancelarNfse");
 			}
 
@@ -453,15 +456,15 @@ namespace plugins
 						dest_Tomador.Endereco.Uf = orig_Tomador.Endereco.Uf;
 						dest_Tomador.Endereco.CodigoPaisSpecified = true;
 						// The country code comes from the first ComplementoServicos entry, not
-						// from the taker's address. It defaults to 1058 when that entry is null;
-						// when TryParse fails, codigopais is set to 0 and that 0 is what gets
-						// written.
+						// from the taker's address. It defaults to 1058 when that entry is null
+						// or does not parse as a number.
 						int codigopais = 1058;
 						if (orig.ComplementoServicos[0].Servico.CodigoPais != null)
 						{
-							if (int.TryParse(orig.ComplementoServicos[0].Servico.CodigoPais, out codigopais))
+							int codigolido;
+							if (int.TryParse(orig.ComplementoServicos[0].Servico.CodigoPais, out codigolido))
 							{
-								dest_Tomador.Endereco.CodigoPais = codigopais;
+								codigopais = codigolido;
 							}
 
 						}
@@ -854,7 +857,7 @@ namespace plugins
 						dest.MensagemRetorno[i].Codigo = orig.MensagemRetorno[i].Codigo;
 
 					//caso a mensagem venha vazia
-					if (orig.MensagemRetorno[i].Codigo != "" && orig.MensagemRetorno[i].Mensagem == "")
+					if (orig.MensagemRetorno[i].Codigo != "" && orig.MensagemRetorno[i].Mensagem == "" && orig.MensagemRetorno[i].Codigo.Length > 4)
 					{
 						dest.MensagemRetorno[i].Codigo = "E99";
 						dest.MensagemRetorno[i].Mensagem = orig.MensagemRetorno[i].Codigo.Substring(4);
@@ -1034,14 +1037,21 @@ namespace plugins
             if (nfseInfOrigDps.Tomador!=null)
 			{
                 nfseInfDestDps.Tomador = new nfsetipos.tcDadosTomador();
-				nfseInfDestDps.Tomador.IdentificacaoTomador = new nfsetipos.tcIdentificacaoTomador();
-				nfseInfDestDps.Tomador.IdentificacaoTomador.CpfCnpj = new nfsetipos.tcCpfCnpj();
 
 				nfse_supernova.tcDadosTomador orig_Tomador = nfseInfOrigDps.Tomador;
 				nfsetipos.tcDadosTomador dest_Tomador = nfseInfDestDps.Tomador;
-				dest_Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName = (orig_Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName == nfse_supernova.ItemChoiceType.Cnpj ? nfsetipos.ItemChoiceType.Cnpj : nfsetipos.ItemChoiceType.Cpf);
-				dest_Tomador.IdentificacaoTomador.CpfCnpj.Item = orig_Tomador.IdentificacaoTomador.CpfCnpj.Item;
-				dest_Tomador.IdentificacaoTomador.InscricaoMunicipal = orig_Tomador.IdentificacaoTomador.InscricaoMunicipal;
+				//Pode não existir IdentificacaoTomador, como no envio
+				if (orig_Tomador.IdentificacaoTomador != null)
+				{
+					nfseInfDestDps.Tomador.IdentificacaoTomador = new nfsetipos.tcIdentificacaoTomador();
+					if (orig_Tomador.IdentificacaoTomador.CpfCnpj != null)
+					{
+						nfseInfDestDps.Tomador.IdentificacaoTomador.CpfCnpj = new nfsetipos.tcCpfCnpj();
+						dest_Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName = (orig_Tomador.IdentificacaoTomador.CpfCnpj.ItemElementName == nfse_supernova.ItemChoiceType.Cnpj ? nfsetipos.ItemChoiceType.Cnpj : nfsetipos.ItemChoiceType.Cpf);
+						dest_Tomador.IdentificacaoTomador.CpfCnpj.Item = orig_Tomador.IdentificacaoTomador.CpfCnpj.Item;
+					}
+					dest_Tomador.IdentificacaoTomador.InscricaoMunicipal = orig_Tomador.IdentificacaoTomador.InscricaoMunicipal;
+				}
 				dest_Tomador.RazaoSocial = orig_Tomador.RazaoSocial;
 
 				if (orig_Tomador.Endereco != null)
