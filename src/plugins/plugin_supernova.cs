@@ -84,7 +84,7 @@ namespace plugins
             
             // Validation runs on the signed document, so a schema failure is raised before any
             // network call.
-            ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+            ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
             string retorno = "";
 			try
@@ -195,7 +195,7 @@ namespace plugins
 
             Log.WriteLine("ENVIO assinado\r\n" + xmlString);
 
-            ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+            ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
 			IuWebServiceIssDigitalservice envioWS = new proxy_supernova.IuWebServiceIssDigitalservice();
 			envioWS.Url = url;
@@ -264,7 +264,7 @@ namespace plugins
 
 			XmlDocument docNode2 = new XmlDocument();
 			docNode2.LoadXml(xmlString);
-			ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+			ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
 			IuWebServiceIssDigitalservice envioWS = new proxy_supernova.IuWebServiceIssDigitalservice();
 			envioWS.Url = url;

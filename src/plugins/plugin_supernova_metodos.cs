@@ -55,7 +55,7 @@ namespace plugins
 
 			XmlDocument docNode2 = new XmlDocument();
 			docNode2.LoadXml(xmlString);
-			ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+			ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
 			IuWebServiceIssDigitalservice envioWS = new proxy_supernova.IuWebServiceIssDigitalservice();
 			envioWS.Url = url;
@@ -84,7 +84,7 @@ namespace plugins
 
 			docNode2 = new XmlDocument();
 			docNode2.LoadXml(retorno);
-			ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+			ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
 			memory = new System.IO.MemoryStream(512000);
 			b = System.Text.Encoding.UTF8.GetBytes(retorno);
@@ -143,7 +143,7 @@ namespace plugins
 
 			XmlDocument docNode2 = new XmlDocument();
 			docNode2.LoadXml(xmlString);
-			ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+			ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 			// The range query uses only the initial number: the environment letter replaces its
 			// first character, and the same value is written into both the start and end. For
 			// example, with the letter T, "X123" becomes "T123" for both.
@@ -249,7 +249,7 @@ namespace plugins
 
             Log.WriteLine("ENVIO assinado\r\n" + xmlString);
 
-            ValidadorXml.ValidaXML("http://www.abrasf.org.br/nfse.xsd", "nfse_supernova.xsd", docNode2);
+            ValidadorXml.ValidaXML(NAMESPACE, "nfse_supernova.xsd", docNode2);
 
 
 			IuWebServiceIssDigitalservice envioWS = new proxy_supernova.IuWebServiceIssDigitalservice();
