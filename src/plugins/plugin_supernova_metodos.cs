@@ -156,7 +156,7 @@ namespace plugins
 			nfseI.Item(0).InnerText = nfse;
 			nfseF.Item(0).InnerText = nfse;
 
-			xmlString = docNode2.OuterXml.ToString();
+			xmlString = docNode2.OuterXml;
 
 			IuWebServiceIssDigitalservice envioWS = new proxy_supernova.IuWebServiceIssDigitalservice();
 			envioWS.Url = url;
@@ -185,7 +185,7 @@ namespace plugins
 			XmlNodeList numeroNHolder = docNode2.GetElementsByTagName("Numero");
 			if (numeroNHolder != null && numeroNHolder.Count > 0)
 				numeroNHolder.Item(0).InnerText = numeroNHolder.Item(0).InnerText.Substring(1);
-			retorno = docNode2.OuterXml.ToString();
+			retorno = docNode2.OuterXml;
 			
 			Log.WriteLine("RESPOSTA sem T\r\n" + retorno);
 
@@ -552,19 +552,19 @@ namespace plugins
 			// throws.
 			if (orig.Item.GetType() == typeof(nfse_supernova.ListaMensagemRetorno))
 			{
-				dest.Situacao = (sbyte)3;
+				dest.Situacao = 3;
 				dest.Item = new nfsetipos.ListaMensagemRetorno();
 				ConverteListaMensagemRetorno((nfse_supernova.ListaMensagemRetorno)orig.Item, (nfsetipos.ListaMensagemRetorno)dest.Item);
 			}
 			else if (orig.Item.GetType() == typeof(nfse_supernova.ListaMensagemRetornoLote))
 			{
-				dest.Situacao = (sbyte)3;
+				dest.Situacao = 3;
 				dest.Item = new nfsetipos.ListaMensagemRetorno();
 				ConverteListaMensagemRetornoLote((nfse_supernova.ListaMensagemRetornoLote)orig.Item, (nfsetipos.ListaMensagemRetorno)dest.Item);
 			}
 			else if (orig.Item.GetType() == typeof(nfse_supernova.EnviarLoteRpsSincronoRespostaListaNfse))
 			{
-				dest.Situacao = (sbyte)4;
+				dest.Situacao = 4;
 				dest.Item = new nfsetipos.ConsultarLoteRpsRespostaListaNfse();
 				
 				nfsetipos.tcCompNfse[] lista = new nfsetipos.tcCompNfse[1];
@@ -679,7 +679,7 @@ namespace plugins
 		{
 			nfsetipos.ConsultarNfseRpsResposta dest = new nfsetipos.ConsultarNfseRpsResposta();
 
-			Log.WriteLine("Bruno " + orig.Item.GetType().ToString());
+			Log.WriteLine("Bruno " + orig.Item.GetType());
 			if (orig.Item.GetType() == typeof(nfse_supernova.ListaMensagemRetorno))
 			{
 				dest.Item = new nfsetipos.ListaMensagemRetorno();
@@ -958,7 +958,7 @@ namespace plugins
 			nfseInfDestDps.Rps.IdentificacaoRps.Tipo = nfseInfOrigDps.Rps.IdentificacaoRps.Tipo;
 			nfseInfDestDps.Rps.DataEmissao = nfseInfOrigDps.Rps.DataEmissao;
 			// Status is always set to 1, whatever the provider sent.
-			nfseInfDestDps.Rps.Status = (sbyte)1;
+			nfseInfDestDps.Rps.Status = 1;
 			nfseInfDestDps.Rps.RpsSubstituido = null;
 			nfseInfDestDps.Competencia = nfseInfOrigDps.Competencia;
 
@@ -1174,7 +1174,7 @@ namespace plugins
                 if (L1[2] != null)
                 {
                     L1[2].InnerText = string.Empty;
-                    resp = XmlTemp.OuterXml.ToString();
+                    resp = XmlTemp.OuterXml;
                     resp = resp.Replace("</IdentificacaoTomador><InscricaoMunicipal>", "</IdentificacaoTomador>");
                     resp = resp.Replace("</InscricaoMunicipal><RazaoSocial>", "<RazaoSocial>");
                 }
