@@ -182,9 +182,9 @@ namespace plugins
 
 			//Removendo T do numero da nota
 			docNode2.LoadXml(retorno);
-			XmlNodeList numeroNHolder = docNode2.GetElementsByTagName("Numero");
-			if (numeroNHolder != null && numeroNHolder.Count > 0)
-				numeroNHolder.Item(0).InnerText = numeroNHolder.Item(0).InnerText.Substring(1);
+			XmlNodeList numeros = docNode2.GetElementsByTagName("Numero");
+			if (numeros != null && numeros.Count > 0)
+				numeros.Item(0).InnerText = numeros.Item(0).InnerText.Substring(1);
 			retorno = docNode2.OuterXml;
 			
 			Log.WriteLine("RESPOSTA sem T\r\n" + retorno);
@@ -690,17 +690,17 @@ namespace plugins
 
 			if (orig.Item.GetType() == typeof(nfse_supernova.tcCompNfse))
 			{
-				nfsetipos.tcCompNfse lista = new nfsetipos.tcCompNfse();
+				nfsetipos.tcCompNfse compNfse = new nfsetipos.tcCompNfse();
 
-				lista.Nfse = new nfsetipos.tcNfse();
-				lista.Nfse.InfNfse = new nfsetipos.tcInfNfse();
+				compNfse.Nfse = new nfsetipos.tcNfse();
+				compNfse.Nfse.InfNfse = new nfsetipos.tcInfNfse();
 
 				nfse_supernova.tcInfNfse nfseOrig = ((nfse_supernova.tcCompNfse)orig.Item).Nfse.InfNfse;
-				nfsetipos.tcInfNfse nfseDest = lista.Nfse.InfNfse;
+				nfsetipos.tcInfNfse nfseDest = compNfse.Nfse.InfNfse;
 
 				ConverteNfse(nfseOrig, nfseDest);
-				lista.Nfse.versao = "2.00";
-				dest.Item = lista;
+				compNfse.Nfse.versao = "2.00";
+				dest.Item = compNfse;
 			}
 
 			return dest;
@@ -1167,13 +1167,13 @@ namespace plugins
             //Exp. Removendo o campo inscricao municipal Erro XML vazio no final da sequencia
             if (XmlTemp != null)
             {
-                XmlNodeList L1 = XmlTemp.GetElementsByTagName("InscricaoMunicipal");
+                XmlNodeList inscricoes = XmlTemp.GetElementsByTagName("InscricaoMunicipal");
                 // Only the third InscricaoMunicipal element in document order is emptied, and the
                 // text around it is then stripped. This depends on the element order in the
                 // provider's reply.
-                if (L1[2] != null)
+                if (inscricoes[2] != null)
                 {
-                    L1[2].InnerText = string.Empty;
+                    inscricoes[2].InnerText = string.Empty;
                     resp = XmlTemp.OuterXml;
                     resp = resp.Replace("</IdentificacaoTomador><InscricaoMunicipal>", "</IdentificacaoTomador>");
                     resp = resp.Replace("</InscricaoMunicipal><RazaoSocial>", "<RazaoSocial>");
