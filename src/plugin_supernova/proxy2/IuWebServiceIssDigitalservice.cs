@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Web.Services;
-using System.Web.Services.Protocols;//Provides classes that support the ASP.NET XML Web services infrastructure. Provides helper classes for SOAP, custom binary serialization, cookies, and XML Web service clients, and a class-based, asynchronous programming model for all Web requests.
+using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 using nfsetipos;
 
